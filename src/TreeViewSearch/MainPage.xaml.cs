@@ -1,0 +1,142 @@
+namespace TreeViewSearch
+{
+    using System.Windows.Controls;
+    using HierarchyConverter;
+    using HierarchyConverter.Wpf.Sample.ViewModels;
+    using System.Windows;
+    using System.Linq;
+    using Telerik.Windows.Controls;
+    using Telerik.Windows.Controls.Animation;
+    using System;
+
+    public partial class MainPage : UserControl
+    {
+        private FolderConverter hierarchy;
+
+        public MainPage()
+        {
+            // Set before InitializeComponent, so the controls it creates start with animations
+            // already off.
+            AnimationManager.IsGlobalAnimationEnabled = false;
+            this.InitializeComponent();
+            // This is the same converter instance the XAML bindings use, so its ItemsSource feeds
+            // the tree.
+            this.hierarchy = this.Resources["folderHierarchyConverter"] as FolderConverter;
+            this.hierarchy.ItemsSource = FolderViewModel.Generate();
+        }
+
+        private int skipCount;
+        private string searchText;
+
+        private void OnSearchTextChanged(object sender, TextChangedEventArgs e)
+        {
+            TextBox textBox = sender as TextBox;
+            // New text starts stepping again from the first match.
+            this.skipCount = 0;
+            this.searchText = textBox.Text;
+
+            // Filtering follows the checkbox state only at the moment the text changes.
+            if (this.filterCheck.IsChecked == true)
+            {
+                if (string.IsNullOrEmpty(this.searchText))
+                {
+                    this.hierarchy.Filter = null;
+                }
+                else
+                {
+                    // Lowercased once outside the lambda; the match is a case-insensitive prefix,
+                    // the same rule the search uses.
+                    string lowerSearchText = this.searchText.ToLower();
+                    this.hierarchy.Filter = item => item.Name.ToLower().StartsWith(lowerSearchText);
+                }
+            }
+            this.SearchForItem();
+        }
+        private void SearchForItem()
+        {
+            if (string.IsNullOrEmpty(this.searchText))
+            {
+                return;
+            }
+
+            searchText = this.searchText.ToLower();
+
+            var matches = this.hierarchy.ItemsSource.Where(item =>
+                item.Name.ToLower().StartsWith(searchText));
+
+            // Count and Skip each enumerate the whole source.
+            int count = matches.Count();
+            // When skipCount passes the last match, match is null and nothing is selected. With 3
+            // matches and skipCount 3, the label still says "viewing 4th".
+            var match = matches.Skip(this.skipCount).FirstOrDefault();
+
+            this.searchResults.Text = string.Format(
+                 "Found {0} mathces, viewing {1}th.",
+                 count,
+                 this.skipCount + 1);
+            
+            if (match != null)
+            {
+                // Using Dispatcher is not generaly recomended, but here is safe.
+                this.Dispatcher.BeginInvoke(() =>
+                {
+                    // Convert FolderViewModel to itemId/path (where to search)
+                    string path = this.hierarchy.GetItemIdPath(match);
+
+                    // Get the RadTreeViewItem from the visual tree (if it has already builded them)
+                    var viewItem = this.treeView.GetItemByPath(path);
+
+                    // viewItem was looked up before expanding, so an item whose container did not
+                    // exist yet is expanded to but not selected.
+                    this.treeView.ExpandItemByPath(path);
+
+                    if (viewItem != null)
+                    {
+                        viewItem.IsSelected = true;
+                    }
+                });
+            }
+        }
+
+        private void OnPrevClick(object sender, RoutedEventArgs e)
+        {
+            // Prev stops at the first match; Next has no upper limit.
+            this.skipCount = Math.Max(this.skipCount - 1, 0);
+
+            this.SearchForItem();
+        }
+        private void OnNextClick(object sender, RoutedEventArgs e)
+        {
+            this.skipCount++;
+
+            this.SearchForItem();
+        }
+
+        private void OnGC(object sender, RoutedEventArgs e)
+        {
+#pragma warning disable 618
+            // Repeated passes also reclaim objects released only after their finalizers ran.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+#pragma warning restore 618
+        }
+    }
+
+    
+
+    public class FolderConverter : ReverseHierarchyConverter<FolderViewModel, int>
+    {
+        public FolderConverter()
+        {
+            // Arguments are the Id selector, the ParentId selector, 0 as the root parent id, and
+            // -1, which Remove assigns.
+            this.Initialize(f => f.Id, f => f.ParentId, 0, -1);
+        }
+    }
+}

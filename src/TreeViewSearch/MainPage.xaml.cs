@@ -127,16 +127,4 @@ namespace TreeViewSearch
 #pragma warning restore 618
         }
     }
-
-    
-
-    public class FolderConverter : ReverseHierarchyConverter<FolderViewModel, int>
-    {
-        public FolderConverter()
-        {
-            // Arguments are the Id selector, the ParentId selector, 0 as the root parent id, and
-            // -1, which Remove assigns.
-            this.Initialize(f => f.Id, f => f.ParentId, 0, -1);
-        }
-    }
 }

@@ -81,13 +81,6 @@ namespace HierarchyConverter.Wpf.Sample
         }
     }
 
-    public interface IContextMenuProvider
-    {
-        IEnumerable<ICommand> ProvideCommands();
-    }
-
-
-
     public class BuildContextMenuEventArgs : RadRoutedEventArgs
     {
         

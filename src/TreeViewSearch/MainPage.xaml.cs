@@ -8,10 +8,13 @@ namespace TreeViewSearch
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.Animation;
     using System;
+    using System.Windows.Input;
+    using HierarchyConverter.Wpf.Sample;
 
     public partial class MainPage : UserControl
     {
         private FolderConverter hierarchy;
+        private RadContextMenu contextMenu = new RadContextMenu();
 
         public MainPage()
         {
@@ -23,6 +26,15 @@ namespace TreeViewSearch
             // the tree.
             this.hierarchy = this.Resources["folderHierarchyConverter"] as FolderConverter;
             this.hierarchy.ItemsSource = FolderViewModel.Generate();
+            // RadTreeViewItem may handle mouse events itself, so handled presses come here too.
+            this.treeView.AddHandler(UIElement.MouseRightButtonDownEvent, new MouseButtonEventHandler(this.OnTreeRightButtonDown), true);
+        }
+
+        private void OnTreeRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // Handled, so the plug-in's own menu stays closed.
+            e.Handled = true;
+            ContextMenuBuilder.OpenContextMenu(this.contextMenu, e.OriginalSource as UIElement, e.GetPosition(null));
         }
 
         private int skipCount;
@@ -71,7 +83,7 @@ namespace TreeViewSearch
             var match = matches.Skip(this.skipCount).FirstOrDefault();
 
             this.searchResults.Text = string.Format(
-                 "Found {0} mathces, viewing {1}th.",
+                 "Found {0} matches, viewing {1}th.",
                  count,
                  this.skipCount + 1);
             
@@ -83,12 +95,12 @@ namespace TreeViewSearch
                     // Convert FolderViewModel to itemId/path (where to search)
                     string path = this.hierarchy.GetItemIdPath(match);
 
+                    // Expanding first has the tree build the containers along the path, so an
+                    // item inside collapsed folders is found and selected too.
+                    this.treeView.ExpandItemByPath(path);
+
                     // Get the RadTreeViewItem from the visual tree (if it has already builded them)
                     var viewItem = this.treeView.GetItemByPath(path);
-
-                    // viewItem was looked up before expanding, so an item whose container did not
-                    // exist yet is expanded to but not selected.
-                    this.treeView.ExpandItemByPath(path);
 
                     if (viewItem != null)
                     {

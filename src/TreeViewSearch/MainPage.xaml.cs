@@ -78,8 +78,8 @@ namespace TreeViewSearch
 
             // Count and Skip each enumerate the whole source.
             int count = matches.Count();
-            // When skipCount passes the last match, match is null and nothing is selected. With 3
-            // matches and skipCount 3, the label still says "viewing 4th".
+            // Next stops at the last match.
+            this.skipCount = Math.Min(this.skipCount, Math.Max(count - 1, 0));
             var match = matches.Skip(this.skipCount).FirstOrDefault();
 
             this.searchResults.Text = string.Format(
@@ -112,7 +112,7 @@ namespace TreeViewSearch
 
         private void OnPrevClick(object sender, RoutedEventArgs e)
         {
-            // Prev stops at the first match; Next has no upper limit.
+            // Prev stops at the first match; SearchForItem stops Next at the last.
             this.skipCount = Math.Max(this.skipCount - 1, 0);
 
             this.SearchForItem();

@@ -97,11 +97,11 @@ namespace HierarchyConverter.Wpf.Sample.ViewModels
                 this.SetProperty("IsInEditMode", ref this.isInEditMode, value);
                 // This runs even when SetProperty made no change, so setting false again on a
                 // temporary id restarts the timer.
-                this.OnIsinEditModeChanged(value);
+                this.OnIsInEditModeChanged(value);
             }
         }
 
-        private void OnIsinEditModeChanged(bool value)
+        private void OnIsInEditModeChanged(bool value)
         {
             if (value == false && IsTempId(Id))
             {
